@@ -74,9 +74,9 @@ namespace Sage.Data.Pervasive
 				if (token is CloseParenToken) 
 				{
 					_state = VALIDATION_STATES.NEED_AND_OR_OR_OR_CLOSE_PAREN;
-					// A close before its open drives the count below zero; it is only checked once
-					// at the end.
+					// A close before its open drives the count below zero and fails at that token.
 					_parenCount--;
+					good = _parenCount >= 0;
 				}
 				else 
 				{

@@ -45,6 +45,10 @@ namespace Filters.Tests
 
 			Assert.False(new Validator().Validate(Tokenizer.Tokenize("(a OR b")));
 
+			validator = new Validator();
+			Assert.False(validator.Validate(Tokenizer.Tokenize("a ) OR ( b")));
+			Assert.IsType<CloseParenToken>(validator.GetErrorToken());
+
 			ArrayList dangling = new ArrayList();
 			dangling.Add(new ElementToken());
 			dangling.Add(new AndToken());
@@ -59,6 +63,8 @@ namespace Filters.Tests
 			Assert.Equal(" (  a  ) ", Join(remover.Process("((a))")));
 
 			Exception e = Assert.Throws<Exception>(() => remover.Process("(a OR b"));
+			Assert.Equal("Invalid filters - unable to validate.", e.Message);
+			e = Assert.Throws<Exception>(() => remover.Process("a ) OR ( b"));
 			Assert.Equal("Invalid filters - unable to validate.", e.Message);
 		}
 

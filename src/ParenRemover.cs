@@ -44,7 +44,8 @@ namespace Sage.Data.Pervasive
 		
 		/// <summary>
 		/// Each pass joins AND-chains, then removes the innermost group by dropping doubled
-		/// parentheses or distributing the operator beside it, until no group is left.
+		/// parentheses, dropping its parentheses beside an OR or distributing the AND beside it,
+		/// until no group is left.
 		/// </summary>
 		public System.Collections.ArrayList Process(ArrayList list) 
 		{
@@ -95,7 +96,8 @@ namespace Sage.Data.Pervasive
 			IToken before = null;
 			IToken after = null;
 			
-			// By default the operator before the group is used, distributed backwards.
+			// By default the operator before the group is used, backwards: an AND is distributed,
+			// an OR only drops the parentheses.
 			if (openparen > 0) 
 			{
 				before = ((IToken)list[openparen - 1]);
@@ -150,11 +152,8 @@ namespace Sage.Data.Pervasive
 								foundParen = true;
 							}
 						}
-						if (!foundParen) 
-						{
-							done = false;
-							start = interior;
-						}
+						done = false;
+						start = interior;
 					   
 						if ((!_found) || ((_found == true) && (foundParen != false))) 
 						{
@@ -175,6 +174,15 @@ namespace Sage.Data.Pervasive
 			int forStop = -1;
 			bool multipleOperations = false;
 			
+			// Once the ANDs are joined the innermost group holds only terms joined by OR, so beside
+			// an OR its parentheses are simply dropped.
+			if (list[distributionOperation] is OrToken) 
+			{
+				list.RemoveAt(closeparen);
+				list.RemoveAt(openparen);
+				return list;
+			}
+
 			// When the other operand is itself a group, every term inside is paired with every
 			// term of this group, so "(a OR b) AND (c OR d)" gives a&&c, a&&d, b&&c, b&&d.
 			if (direction == DIRECTION.FORWARD && list[distributionOperation + 1] is OpenParenToken) 

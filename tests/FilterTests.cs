@@ -69,6 +69,17 @@ namespace Filters.Tests
 		}
 
 		[Fact]
+		public void ProcessKeepsTheMeaningBesideAnOrAndInNestedGroups()
+		{
+			ParenRemover remover = new ParenRemover();
+			Assert.Equal(" b  &&  a  ||  c  &&  a  ||  e  &&  d  ||  f  &&  d ", Join(remover.Process("a AND (b OR c) OR d AND (e OR f)")));
+			Assert.Equal(" a  ||  b  ||  d  &&  c  ||  e  &&  c ", Join(remover.Process("(a OR b) OR c AND (d OR e)")));
+			Assert.Equal(" (  a  &&  c  &&  e  ||  a  &&  d  &&  e  ||  b  &&  c  &&  e  ||  b  &&  d  &&  e  ) ", Join(remover.Process("((a OR b) AND ((c OR d) AND e))")));
+			Assert.Equal(" x  ||  y  &&  w  ||  z  &&  w ", Join(remover.Process("x OR (y OR z) AND w")));
+			Assert.Equal(" (  Age > 30  &&  Name = 'Smith'  ||  City = 'Leeds'  &&  Name = 'Smith'  ) ", Join(remover.Process("Name = 'Smith' AND (Age > 30 OR City = 'Leeds')")));
+		}
+
+		[Fact]
 		public void DebugTracesEachStep()
 		{
 			string path = Path.GetTempFileName();

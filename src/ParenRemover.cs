@@ -22,6 +22,7 @@ namespace Sage.Data.Pervasive
 		public void EndDebug() 
 		{
 			_writer.Close();
+			_writer = null;
 		}
 
 		/// <summary>

@@ -94,6 +94,8 @@ namespace Filters.Tests
 				Assert.Contains("First Crack", trace);
 				Assert.Contains("After joining ands", trace);
 				Assert.Contains("After Distribute", trace);
+
+				Assert.Equal(" a  ||  b ", Join(remover.Process("a OR b")));
 			}
 			finally 
 			{

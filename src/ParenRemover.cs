@@ -133,7 +133,7 @@ namespace Sage.Data.Pervasive
 		private bool FindNextSet(ArrayList list, ref int openparen, ref int closeparen) 
 		{
 			bool done = false;
-			bool _found = false;
+			bool found = false;
 			int start = 0;
 			
 			while(!done) 
@@ -156,17 +156,17 @@ namespace Sage.Data.Pervasive
 						done = false;
 						start = interior;
 					   
-						if ((!_found) || ((_found == true) && (foundParen != false))) 
+						if (!found || foundParen) 
 						{
 							openparen = iter;
 							closeparen = interior;
-							_found = true;
+							found = true;
 							break;
 						}
 					}
 				}
 			}
-			return _found;
+			return found;
 		}
 		
 		private ArrayList Distribute(ArrayList list, int distributionOperation, ParenRemover.DIRECTION direction, int openparen, int closeparen) 
@@ -188,7 +188,7 @@ namespace Sage.Data.Pervasive
 			// term of this group, so "(a OR b) AND (c OR d)" gives a&&c, a&&d, b&&c, b&&d.
 			if (direction == DIRECTION.FORWARD && list[distributionOperation + 1] is OpenParenToken) 
 			{
-				int temp = -1;
+				int otherClose = -1;
 				int counter = 1;
 
 				for ( int iter = (distributionOperation + 2); iter < list.Count; iter++) 
@@ -203,18 +203,18 @@ namespace Sage.Data.Pervasive
 					}
 					if (counter == 0) 
 					{
-						temp = iter;
+						otherClose = iter;
 						break;
 					}
 				}
-				if (temp == -1) 
+				if (otherClose == -1) 
 				{
 					throw new Exception("PARSE ERROR");
 				}
 
 				multipleOperations = true;
 				forStart = distributionOperation + 1;
-				forStop = temp;
+				forStop = otherClose;
 			}
 			ArrayList tempelements = new ArrayList();
 
@@ -241,19 +241,19 @@ namespace Sage.Data.Pervasive
 				}
 				else 
 				{
-					for (int _inner = forStart + 1; _inner < forStop; _inner += 2) 
+					for (int inner = forStart + 1; inner < forStop; inner += 2) 
 					{
-						if (list[_inner] is ElementToken) 
+						if (list[inner] is ElementToken) 
 						{
 							ElementToken token = new ElementToken();
 							token.JoinTokens(
 								(IToken)list[iter], 
 								(IToken)list[distributionOperation],
-								(IToken)list[_inner]);
+								(IToken)list[inner]);
 							tempelements.Add(token);
-							if (list[_inner + 1] is AndToken || list[_inner + 1] is OrToken) 
+							if (list[inner + 1] is AndToken || list[inner + 1] is OrToken) 
 							{
-								tempelements.Add(list[_inner + 1]);
+								tempelements.Add(list[inner + 1]);
 							}
 						}
 						else 

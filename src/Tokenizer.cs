@@ -14,16 +14,16 @@ namespace Sage.Data.Pervasive
 			ArrayList list = new ArrayList();
 			expression = expression.Trim();
 
-			ArrayList sections = new ArrayList();
-			sections.Add(new OpenParenToken());
-			sections.Add(new CloseParenToken());
-			sections.Add(new AndToken());
-			sections.Add(new OrToken());
-			sections.Add(new ElementToken());
+			ArrayList parsers = new ArrayList();
+			parsers.Add(new OpenParenToken());
+			parsers.Add(new CloseParenToken());
+			parsers.Add(new AndToken());
+			parsers.Add(new OrToken());
+			parsers.Add(new ElementToken());
 			
 			while (expression.Length > 0) 
 			{
-				foreach (IToken token in sections)
+				foreach (IToken token in parsers)
 				{
 					string test = token.Parse(expression);
 					if (test != expression) 
